@@ -10,8 +10,6 @@ using System.Threading.Tasks;
 using Zenvitor.AirPlayer.BaseForms;
 using Zenvitor.AirPlayer.Controls;
 using Zenvitor.CommUtilities;
-using Zenvitor.CommUtilities.Web;
-using Zenvitor.CommUtilities.Web.ZenbeVex;
 using CommLib;
 
 namespace Zenvitor.AirPlayer
@@ -950,7 +948,7 @@ namespace Zenvitor.AirPlayer
             }
 
             var webMiraData = sender as WebMiraData;
-            SessionID = (ulong)(webMiraData?.SessionID ?? -1);
+            SessionID = (ulong)(webMiraData?.SessionID ?? ulong.MaxValue);
             MirroringType = MirrorType.WebSocket;
 
             this.SafeInvokeCallback(new FormCallback(() =>

@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows.Forms;
 using Zenvitor.AirPlayer.Controls;
 using Zenvitor.CommUtilities;
-using Zenvitor.AirPlayer.Subsystem;
 using log4net;
 
 namespace Zenvitor.AirPlayer

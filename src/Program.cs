@@ -14,10 +14,10 @@ using log4net;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-
+using CommProduct = Zenvitor.CommUtilities.CommProduct.CommProduct;
 using System.Threading;
-using Zenvitor.CommUtilities.License;
-
+using static Zenvitor.CommUtilities.License;
+using Passport = Zenvitor.CommUtilities.Passport;
 namespace Zenvitor.AirPlayer
 {
     static class Program

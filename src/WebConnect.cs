@@ -377,7 +377,7 @@ namespace Zenvitor.AirPlayer
 
                         UpdateAndroidAppInfo(json as JToken, out appVer, out appID);
 
-                        if (MainForm.Instance.MirroringType != MirroringType.Protocol)
+                        if (MainForm.Instance.MirroringType != CommLib.MirrorType.None)
                         {
                             log.InfoFormat("Already connected, will not start cast {0}:{1}.", ipStr, portStr);
                             return;
