@@ -428,7 +428,7 @@ namespace Zenvitor.AirPlayer
         {
             if (!RegisterMgr.IsRegistered)
             {
-                TrialHelper.WarnTrial(this);
+                TrialReminderFormNew.WarnTrial(this);
             }
 
             string filePath = ScreenshotHelper.GetOutputFilePath();
@@ -1154,7 +1154,7 @@ namespace Zenvitor.AirPlayer
             }
             if (!RegisterMgr.IsRegistered)
             {
-                TrialHelper.WarnTrial(this);
+                TrialReminderFormNew.WarnTrial(this);
             }
             if (MirroringType == MirrorType.None)
             {
@@ -1459,6 +1459,77 @@ namespace Zenvitor.AirPlayer
             }
         }
         #endregion General methods
+
+        #region Licence, update and second start
+        private void CheckLicense()
+        {
+            Account.Initialize(this);
+
+            // Queued, so that OnShown goes on (tool forms, AirPlay start) while the reminder shows.
+            SafeBeginInvokeCallback(new FormCallback(() => TrialReminderFormNew.WarnTrial(this)));
+        }
+
+        private void CheckUpdate(bool manual)
+        {
+            string latest = null;
+            try
+            {
+                latest = Zenvitor.CommUtilities.Update.GetLatestVersion();
+            }
+            catch (Exception ex)
+            {
+                log.Warn("Error in checking update: " + ex.Message);
+            }
+
+            Version latestVersion = ParseVersion(latest);
+            Version currentVersion = ParseVersion(App.Version);
+            if (latestVersion != null && currentVersion != null && latestVersion > currentVersion)
+            {
+                string text = string.Format("A new version ({0}) is available. You are using {1}.\nDo you want to open the download page?", latestVersion, currentVersion);
+                if (MessageBoxForm.Show(this, text, Lang.Get("CheckUpdate"), MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
+                {
+                    FileManager.OpenUrl(Urls.HomePage);
+                }
+            }
+            else if (manual)
+            {
+                string text = latestVersion == null ? "Could not check for updates." : "You are using the latest version.";
+                MessageBoxForm.Show(this, text, Lang.Get("CheckUpdate"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+        }
+
+        private static Version ParseVersion(string text)
+        {
+            // "V1.2.4.2 (Build 03/17/2021)" -> 1.2.4.2
+            var match = System.Text.RegularExpressions.Regex.Match(text ?? "", @"\d+(\.\d+){1,3}");
+            Version version;
+            return match.Success && Version.TryParse(match.Value, out version) ? version : null;
+        }
+
+        private void OnWmCopyDataMsg(ref Message m)
+        {
+            try
+            {
+                var cds = (CopyDataStruct)Marshal.PtrToStructure(m.LParam, typeof(CopyDataStruct));
+                string text = Marshal.PtrToStringUni(cds.lpData, cds.cbData / 2).TrimEnd('\0');
+                log.InfoFormat("WM_COPYDATA: {0}.", text);
+                if (text == "SHOW_MAIN_WINDOW")
+                {
+                    Show();
+                    if (WindowState == FormWindowState.Minimized)
+                    {
+                        WindowState = FormWindowState.Normal;
+                    }
+                    Activate();
+                    BringToFront();
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error("Error in reading WM_COPYDATA: " + ex.Message);
+            }
+        }
+        #endregion
 
         #region UI Layout
 
