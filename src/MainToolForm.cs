@@ -21,7 +21,7 @@ namespace Zenvitor.AirPlayer
         public const int BtnIDShowInfo = 5;
 
         private static readonly string[] buttonNames = { "btnRecord", "btnFullScreen", "btnScreenCap", "btnOpenFolder", "btnDisMirror", "btnShowInfo" };
-        private static readonly string[] buttonTexts = { "Record", "Full screen", "Screenshot", "Open folder", "Disconnect", "Info" };
+        private static readonly string[] buttonTexts = { "Record", "Exit full screen", "Screenshot", "Open folder", "Disconnect", "Info" };
 
         private readonly Button[] buttons = new Button[buttonNames.Length];
         private readonly bool[] shown = { true, false, true, true, true, false };

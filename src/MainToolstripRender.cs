@@ -52,6 +52,16 @@ namespace Zenvitor.AirPlayer
             }
         }
 
+        protected override void OnRenderItemText(ToolStripItemTextRenderEventArgs e)
+        {
+            // Items made in code (the language list) have no colours of their own.
+            if (!(e.Item is Controls.ToolStripMenuItemEx))
+            {
+                e.TextColor = e.Item.Selected ? Color.White : Color.FromArgb(153, 153, 153);
+            }
+            base.OnRenderItemText(e);
+        }
+
         protected override void OnRenderArrow(ToolStripArrowRenderEventArgs e)
         {
             e.ArrowColor = e.Item.Selected ? Color.White : Color.FromArgb(153, 153, 153);

@@ -3,6 +3,7 @@
  * MouseDownMoving) so that the window can follow the mouse.
  */
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
@@ -57,6 +58,29 @@ namespace Zenvitor.AirPlayer.Controls
         {
             Point cursor = Cursor.Position;
             return new Point(startPos.X + cursor.X - mouseDownPos.X, startPos.Y + cursor.Y - mouseDownPos.Y);
+        }
+
+        /// <summary>
+        /// Mono puts a window made before its parent's under a hidden stand-in parent and never
+        /// moves it (MainForm takes this handle in its constructor), so the parents' windows are
+        /// made first.
+        /// </summary>
+        protected override void CreateHandle()
+        {
+            var parents = new Stack<Control>();
+            for (Control c = Parent; c != null && !c.IsHandleCreated; c = c.Parent)
+            {
+                parents.Push(c);
+            }
+            while (parents.Count > 0)
+            {
+                IntPtr handle = parents.Pop().Handle;
+            }
+
+            if (!IsHandleCreated)
+            {
+                base.CreateHandle();
+            }
         }
 
         protected override void OnMouseDown(MouseEventArgs e)

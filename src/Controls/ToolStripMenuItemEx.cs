@@ -42,6 +42,16 @@ namespace Zenvitor.AirPlayer.Controls
             NormalImage = normal;
         }
 
+        protected override void OnDropDownShow(EventArgs e)
+        {
+            // The sub-menu looks like the menu that holds this item.
+            if (Owner != null)
+            {
+                DropDown.Renderer = Owner.Renderer;
+            }
+            base.OnDropDownShow(e);
+        }
+
         protected override void OnMouseEnter(EventArgs e)
         {
             base.OnMouseEnter(e);

@@ -151,7 +151,7 @@ function startPhone(options) {
         };
         const timer = setInterval(sendNext, Number(o.interval));
         timers.add(timer);
-        sendNext();
+        setImmediate(sendNext);
         ws.on('message', (data) => {
             const text = data.toString();
             // Requests come as text; WebMiraData reads answers only from binary messages (under 50 bytes).
@@ -180,6 +180,11 @@ function startPhone(options) {
     });
 
     phone.startCast = startCast;
+    // seen[event] holds the arguments of the event's latest emit; waitFor resolves at once if it already happened.
+    phone.seen = {};
+    const emit = phone.emit.bind(phone);
+    phone.emit = (name, ...args) => { phone.seen[name] = args; return emit(name, ...args); };
+    phone.waitFor = (name) => (name in phone.seen ? Promise.resolve(phone.seen[name]) : events.once(phone, name));
     phone.next = (name) => events.once(phone, name);
     // Closes both sockets as a phone that stops casting would; resolves when everything is shut.
     phone.close = () => {

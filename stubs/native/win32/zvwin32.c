@@ -2,7 +2,8 @@
  * Stand-in for the Win32 calls the program makes that Mono lacks on Linux (kernel32, user32, gdi32),
  * mapped by <dllmap> in the app's .config: profile (.ini) files, LocalAlloc/LocalFree, HideCaret,
  * SendMessage, and the GDI calls of a window capture, where BitBlt from a window DC reads that
- * window's pixels from the X server (Control.Handle is an X11 window id under Mono).
+ * window's pixels from the X server (Control.Handle is an X11 window id under Mono; libX11 and the
+ * Composite extension, see open_display).
  * Strings are UTF-16 (CharSet.Unicode); BOOL is a 4-byte int. Only the entry points the program's
  * DllImports name are exported.
  */
