@@ -32,13 +32,21 @@ namespace Zenvitor.AirPlayer.Tests
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
             Environment.SetEnvironmentVariable("ZV_AIRPLAY_CONTROL_PORT", ControlPort.ToString());
-            UiThread = new Thread(() => typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+            // The runner's process reads its own .config; log as the program does from its own.
+            Environment.SetEnvironmentVariable("AndroidRecorderUserAppDataPath", AppConfig.UserAppDataPath);
+            log4net.Config.XmlConfigurator.Configure(new FileInfo(typeof(Program).Assembly.Location + ".config"));
+            Exception failure = null;
+            UiThread = new Thread(() =>
+            {
+                try { typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null); }
+                catch (Exception ex) { failure = ex; }
+            });
             UiThread.SetApartmentState(ApartmentState.STA);
             UiThread.IsBackground = true;
             UiThread.Start();
 
             var field = typeof(MainForm).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
-            Assert.True(WaitUntil(() => (Form = (MainForm)field.GetValue(null)) != null && Form.IsHandleCreated, 30000), "main window");
+            Assert.True(WaitUntil(() => (Form = (MainForm)field.GetValue(null)) != null && Form.IsHandleCreated, 30000), "main window " + failure);
             var trial = WaitForm<TrialReminderFormNew>(20000);
             TrialShownAtStart = trial != null;
             if (trial != null)

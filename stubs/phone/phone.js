@@ -2,8 +2,8 @@
 // datagram, serves channel.do (answers with StartCast) and mirror.do (sends JPEG frames, or H264 units framed as
 // WebMiraData in src/WebConnect.cs reads them, and answers heart beats) on 127.0.0.1, as WebConnect.cs expects.
 // CLI:  node phone.js --jpeg a.jpg [b.jpg ...] | --h264 file.h264  [--interval 200] [--version 200] [--id-code 1]
-//       [--discovery-port 4486] [--channel-port 0] [--mirror-port 0] [--segment-size 16384] [--close-after N]
-//       [--malformed] [--manual]     stdin lines: "startcast", "close".  One line per event on stdout.
+//       [--discovery-port N (default 4486 and 34486)] [--channel-port 0] [--mirror-port 0] [--segment-size 16384]
+//       [--close-after N] [--malformed] [--manual]     stdin lines: "startcast", "close".  One line per event on stdout.
 'use strict';
 const dgram = require('dgram');
 const fs = require('fs');
@@ -110,7 +110,7 @@ function startPhone(options) {
         ws.on('message', (data) => {
             const text = data.toString();
             let msg = {};
-            try { msg = JSON.parse(text); } catch (e) { /* not json */ }
+            try { msg = JSON.parse(text) || {}; } catch (e) { /* not json */ }
             if (msg.Action === 'NotifyCastServer') {
                 say('notify castserver ' + msg.CastServerStarted);
                 phone.emit('notify', msg.CastServerStarted);
