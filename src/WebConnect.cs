@@ -163,10 +163,11 @@ namespace Zenvitor.AirPlayer
             newMiraData.AndroidAppID = appID;
             newMiraData.MiraMessage += OnMiraMessage;
             newMiraData.MiraData += OnMiraData;
+            curMiraData = newMiraData;
             bool started = newMiraData.Start();
-            if (started)
+            if (!started)
             {
-                curMiraData = newMiraData;
+                curMiraData = null;
             }
             return started;
         }

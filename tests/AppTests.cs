@@ -32,6 +32,11 @@ namespace Zenvitor.AirPlayer.Tests
 
         private string ConnectStatus { get { return app.Ui(() => AppFixture.Find<Label>(Status, "lblConnectStatus").Text); } }
 
+        private Button ToolButton(string name)
+        {
+            return AppFixture.Find<Button>(Tool, name);
+        }
+
         private ToolStripMenuItem Menu(string name)
         {
             return AppFixture.Field<ToolStripMenuItem>(app.Form, name);
