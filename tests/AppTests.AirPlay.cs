@@ -77,8 +77,6 @@ namespace Zenvitor.AirPlayer.Tests
                 lock (Texts) Texts.Add(label.Text);
             }
 
-            public bool Saw(string text) { lock (Texts) return Texts.Contains(text); }
-
             public void Dispose() { app.Ui(() => label.TextChanged -= OnChanged); }
         }
 

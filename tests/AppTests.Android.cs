@@ -232,8 +232,7 @@ namespace Zenvitor.AirPlayer.Tests
                 Assert.True(AppFixture.WaitUntil(() => app.Ui(() => app.Form.Width) == DpiHelper.GetScaledSize(640, 480).Width));
                 Assert.True(WebConnect.UsingFrameData);
                 ulong session = AppFixture.Field<ulong>(app.Form, "SessionID");
-                Assert.Equal(640, ChromecastLib.GetRecordWidthEx(session));
-                Assert.Equal(480, ChromecastLib.GetRecordHeightEx(session));
+                Assert.True(AppFixture.WaitUntil(() => ChromecastLib.GetRecordWidthEx(session) == 640 && ChromecastLib.GetRecordHeightEx(session) == 480));
             }
             AssertIdle();
         }
@@ -314,7 +313,7 @@ namespace Zenvitor.AirPlayer.Tests
                 {
                     phone.Start("--interval 100 --segment-size 100 --h264 " + phone.H264());
                     Assert.True(AppFixture.WaitUntil(() => app.Ui(() => app.Form.Mirroring && ToolButton("btnRecord").Enabled)
-                        && AppFixture.Field<Size>(app.Form, "showScreenSize").Width == 640));
+                        && ChromecastLib.GetRecordWidthEx(AppFixture.Field<ulong>(app.Form, "SessionID")) == 640));
                     ClickTool("btnRecord", true);
                     var trial = app.WaitForm<TrialReminderFormNew>();
                     Assert.NotNull(trial);

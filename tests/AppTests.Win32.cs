@@ -38,13 +38,9 @@ namespace Zenvitor.AirPlayer.Tests
                 Assert.StartsWith("ok", app.Phone("mirror 127.0.0.1"));
                 Assert.StartsWith("ok", app.Phone("window 640 480"));
                 Assert.True(AppFixture.WaitUntil(() => ConnectStatus.Contains("Mirror - Connected")));
-                if (Environment.GetEnvironmentVariable("W32_A") == null) {
                 app.Ui(() => { view.Image = picture; view.Refresh(); });
                 Size size = app.Ui(() => view.Size);
 
-                if (Environment.GetEnvironmentVariable("W32_B") != null) { app.Begin(() => TrialReminderFormNew.WarnTrial(app.Form)); var t = app.WaitForm<TrialReminderFormNew>(); app.Ui(() => t.DialogResult = DialogResult.Cancel); AppFixture.WaitUntil(() => false, 500); }
-                else if (Environment.GetEnvironmentVariable("W32_C") != null) { app.Ui(() => ScreenshotHelper.GetWindowImage(view.Handle, size).Dispose()); AppFixture.WaitUntil(() => false, 500); }
-                else {
                 var button = app.Ui(() => AppFixture.Find<Button>(Tool, "btnScreenCap"));
                 app.Begin(() => button.PerformClick());
                 var trial = app.WaitForm<TrialReminderFormNew>();
@@ -61,8 +57,6 @@ namespace Zenvitor.AirPlayer.Tests
                     Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(size.Width / 4, size.Height / 2).ToArgb());
                     Assert.Equal(Color.Blue.ToArgb(), shot.GetPixel(size.Width * 3 / 4, size.Height / 2).ToArgb());
                 }
-                }}
-                if (Environment.GetEnvironmentVariable("W32_F") != null) app.Ui(() => app.Form.Activate());
                 Assert.True(app.Ui(() => app.Form.Visible));
             }
             finally
