@@ -1000,8 +1000,6 @@ namespace Zenvitor.AirPlayer
                     ChromecastLib.UpdateSDLWindowEx(args.FramePtr, args.FrameSize, SessionID);
                 }
 
-                Application.DoEvents();
-
                 Marshal.FreeHGlobal(args.FramePtr);
                 args.FramePtr = IntPtr.Zero;
             }
