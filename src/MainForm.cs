@@ -1484,10 +1484,15 @@ namespace Zenvitor.AirPlayer
             if (latestVersion != null && currentVersion != null && latestVersion > currentVersion)
             {
                 string text = string.Format("A new version ({0}) is available. You are using {1}.\nDo you want to open the download page?", latestVersion, currentVersion);
-                if (MessageBoxForm.Show(this, text, Lang.Get("CheckUpdate"), MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
+                FormCallback ask = () =>
                 {
-                    FileManager.OpenUrl(Urls.HomePage);
-                }
+                    if (MessageBoxForm.Show(this, text, Lang.Get("CheckUpdate"), MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
+                    {
+                        FileManager.OpenUrl(Urls.HomePage);
+                    }
+                };
+                // At start the question is queued, as the trial reminder is, so that OnShown goes on while it is asked.
+                if (manual) ask(); else SafeBeginInvokeCallback(ask);
             }
             else if (manual)
             {

@@ -283,14 +283,6 @@ namespace Zenvitor.AirPlayer
             }
         }
 
-        private void btnTempDir_Click(object sender, EventArgs e)
-        {
-            using (OptionsTempFileForm form = new OptionsTempFileForm())
-            {
-                form.ShowDialog(this);
-            }
-        }
-
         private void LoadVisualStyles()
         {
             pnlBottom.BackColor = ResMgr.Table.ContentBottomBackColor;
@@ -348,7 +340,6 @@ namespace Zenvitor.AirPlayer
             chkOpenFolder.Text = Lang.Get("OpenFolderWhenFinish");
             btnSelectFolder.TooltipText = Lang.Get("SelectFolder");
             btnOpenFolder.TooltipText = Lang.Get("OpenFolder");
-            btnTempDir.Text = Lang.Get("TempDirSettings");
             btnOk.Text = Lang.Get("OK");
             btnCancel.Text = Lang.Get("Cancel");
 
@@ -380,7 +371,6 @@ namespace Zenvitor.AirPlayer
             this.chkOpenFolder = new System.Windows.Forms.CheckBox();
             this.btnOpenFolder = new Zenvitor.AirPlayer.Controls.ImageButton();
             this.btnSelectFolder = new Zenvitor.AirPlayer.Controls.ImageButton();
-            this.btnTempDir = new Zenvitor.AirPlayer.Controls.ImageButtonEx();
             this.txtOutputFolder = new System.Windows.Forms.TextBox();
             this.lblOutputDir = new System.Windows.Forms.Label();
             this.cboVideoFormat = new System.Windows.Forms.ComboBox();
@@ -486,7 +476,6 @@ namespace Zenvitor.AirPlayer
             this.gpbRecSettings.Controls.Add(this.lblVideoQuality);
             this.gpbRecSettings.Controls.Add(this.cboVideoQuality);
             this.gpbRecSettings.Controls.Add(this.chkOpenFolder);
-            this.gpbRecSettings.Controls.Add(this.btnTempDir);
             this.gpbRecSettings.Controls.Add(this.btnOpenFolder);
             this.gpbRecSettings.Controls.Add(this.btnSelectFolder);
             this.gpbRecSettings.Controls.Add(this.txtOutputFolder);
@@ -529,17 +518,6 @@ namespace Zenvitor.AirPlayer
             this.chkOpenFolder.TabIndex = 26;
             this.chkOpenFolder.Text = "Open folder when recording finished";
             this.chkOpenFolder.UseVisualStyleBackColor = true;
-            // 
-            // btnTempDir
-            // 
-            this.btnTempDir.BackColorTheme = Zenvitor.AirPlayer.Controls.ImageButtonEx.EnumBackColorTheme.LightGray;
-            this.btnTempDir.ForeColorTheme = Zenvitor.AirPlayer.Controls.ImageButtonEx.EnumForeColorTheme.Dark;
-            this.btnTempDir.Location = new System.Drawing.Point(287, 207);
-            this.btnTempDir.Name = "btnTempDir";
-            this.btnTempDir.Size = new System.Drawing.Size(140, 28);
-            this.btnTempDir.TabIndex = 29;
-            this.btnTempDir.Text = "Temporary files";
-            this.btnTempDir.Click += new System.EventHandler(this.btnTempDir_Click);
             // 
             // btnOpenFolder
             // 
@@ -690,7 +668,6 @@ namespace Zenvitor.AirPlayer
         private System.Windows.Forms.Label lblVideoFormat;
         private Zenvitor.AirPlayer.Controls.ImageButton btnOpenFolder;
         private Zenvitor.AirPlayer.Controls.ImageButton btnSelectFolder;
-        private Zenvitor.AirPlayer.Controls.ImageButtonEx btnTempDir;
         private System.Windows.Forms.TextBox txtOutputFolder;
         private System.Windows.Forms.Label lblOutputDir;
         private System.Windows.Forms.CheckBox chkOpenFolder;

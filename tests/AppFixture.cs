@@ -26,6 +26,8 @@ namespace Zenvitor.AirPlayer.Tests
         public readonly int ControlPort = FreeTcpPort();
         public readonly Thread UiThread;
         public readonly bool TrialShownAtStart;
+        public readonly string UpdateAskedAtStart;
+        public readonly bool StartedWhileAsked;
         public MainForm Form { get; private set; }
 
         public AppFixture()
@@ -35,6 +37,9 @@ namespace Zenvitor.AirPlayer.Tests
             // The runner's process reads its own .config; log as the program does from its own.
             Environment.SetEnvironmentVariable("AndroidRecorderUserAppDataPath", AppConfig.UserAppDataPath);
             log4net.Config.XmlConfigurator.Configure(new FileInfo(typeof(Program).Assembly.Location + ".config"));
+            // A newer version is known: the start-up update check asks while the program goes on starting.
+            string latest = Path.Combine(Directory.CreateDirectory(AppConfig.UserAppDataPath).FullName, "latest-version.txt");
+            File.WriteAllText(latest, "V1.3.0.1");
             Exception failure = null;
             UiThread = new Thread(() =>
             {
@@ -49,6 +54,14 @@ namespace Zenvitor.AirPlayer.Tests
             Assert.True(WaitUntil(() => (Form = (MainForm)field.GetValue(null)) != null && Form.IsHandleCreated, 30000), "main window " + failure);
             var trial = WaitForm<TrialReminderFormNew>(20000);
             TrialShownAtStart = trial != null;
+            var update = WaitForm<MessageBoxForm>(20000);
+            if (update != null)
+            {
+                UpdateAskedAtStart = Ui(() => Find<Label>(update, "lblMessage").Text);
+                StartedWhileAsked = WaitUntil(() => Castserver() != -1 && Ui(() => Field<Form>(Form, "mainToolFrom").Visible), 20000);
+                Ui(() => Find<Button>(update, "btnNo").PerformClick());
+            }
+            File.Delete(latest);
             if (trial != null)
             {
                 Ui(() => trial.DialogResult = DialogResult.Cancel);

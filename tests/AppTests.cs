@@ -72,6 +72,8 @@ namespace Zenvitor.AirPlayer.Tests
         public void Start_ShowsMainWindowWithMenuToolAndStatusBars_WarnsTrialOnce_Listens()
         {
             Assert.True(app.TrialShownAtStart);
+            Assert.Contains("1.3.0.1", app.UpdateAskedAtStart);
+            Assert.True(app.StartedWhileAsked, "the tool strip and AirPlay start while the update question is open");
             Assert.Null(app.WaitForm<TrialReminderFormNew>(500));
             Assert.True(app.Ui(() => app.Form.Visible && Tool.Visible && Status.Visible));
             Assert.Equal("Ready", RecStatus);
