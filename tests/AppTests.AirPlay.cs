@@ -162,9 +162,9 @@ namespace Zenvitor.AirPlayer.Tests
                 app.Ui(() => doubleClick.Invoke(PicView, new object[] { EventArgs.Empty }));
                 Assert.True(app.Ui(() => app.Form.FullScreened));
 
-                var esc = Message.Create(app.Ui(() => app.Form.Handle), 0x100, (IntPtr)Keys.Escape, IntPtr.Zero);
-                Assert.True(app.Ui(() => app.Form.PreProcessMessage(ref esc)));
-                Assert.False(app.Ui(() => app.Form.FullScreened));
+                // Esc as a key press to the active window, after the start-up trial reminder has closed.
+                using (var key = System.Diagnostics.Process.Start("xdotool", "key Escape")) key.WaitForExit();
+                Assert.True(AppFixture.WaitUntil(() => !app.Ui(() => app.Form.FullScreened)), "Esc leaves full screen");
 
                 app.Ui(() => doubleClick.Invoke(PicView, new object[] { EventArgs.Empty }));
                 // The mouse goes to the top of the screen: the tool bar shows with its full screen button.

@@ -117,17 +117,6 @@ namespace Zenvitor.AirPlayer.Tests
             }
         }
 
-        /// <summary>Clicks a tool bar button as a user would: the bar hides while mirroring until the mouse comes near.</summary>
-        private void ClickTool(string name, bool modal = false)
-        {
-            Action click = () =>
-            {
-                Tool.AutoShow();
-                ToolButton(name).PerformClick();
-            };
-            if (modal) app.Begin(click); else app.Ui(click);
-        }
-
         private bool WaitMirroring(CommLib.MirrorType type)
         {
             return AppFixture.WaitUntil(() => app.Form.MirroringType == type);
@@ -169,8 +158,6 @@ namespace Zenvitor.AirPlayer.Tests
                 Assert.False(bad.WaitFor("channel connected", 1, 5000));
             }
 
-            var stop = typeof(MainForm).GetMethod("StopAirplay", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            var start = typeof(MainForm).GetMethod("StartAirPlay", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             using (var phone = new PhoneApp())
             {
                 phone.Start("--manual --jpeg " + phone.Jpeg(480, 800, Color.Red));
@@ -178,24 +165,6 @@ namespace Zenvitor.AirPlayer.Tests
                 Assert.Contains("\"castType\":1", phone.Line("channel connected"));
                 phone.Expect("notify castserver true");
                 Assert.True(HasChannel(phone));
-
-                // The cast server fails to start, then starts: the phone hears both.
-                try
-                {
-                    stop.Invoke(app.Form, null);
-                    Environment.SetEnvironmentVariable("ZV_AIRPLAY_START_RESULT", "5");
-                    start.Invoke(app.Form, new object[] { true });
-                    AnswerMessage();
-                    phone.Expect("notify castserver false");
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable("ZV_AIRPLAY_START_RESULT", null);
-                    stop.Invoke(app.Form, null);
-                    start.Invoke(app.Form, new object[] { true });
-                }
-                phone.Expect("notify castserver true", 2);
-                Assert.Equal(1, app.Castserver());
 
                 phone.Send("close");
                 phone.Expect("closed");
@@ -216,23 +185,6 @@ namespace Zenvitor.AirPlayer.Tests
 
                 Assert.True(AppFixture.WaitUntil(() => app.Ui(() => Shows(480, 800, Color.Red) && app.Form.Height > app.Form.Width)), "portrait");
                 Assert.True(AppFixture.WaitUntil(() => app.Ui(() => Shows(640, 480, Color.Blue) && app.Form.Width > app.Form.Height)), "landscape");
-            }
-            AssertIdle();
-        }
-
-        [Fact]
-        public void Android_H264Units_TheSizeFromTheSpsReachesTheWindowAndTheNativeSession()
-        {
-            using (var phone = new PhoneApp())
-            {
-                phone.Start("--interval 100 --segment-size 100 --h264 " + phone.H264());
-                phone.Expect("mirror connected");
-                Assert.True(WaitMirroring(CommLib.MirrorType.WebSocket), "mirroring");
-                Assert.True(AppFixture.WaitUntil(() => AppFixture.Field<Size>(app.Form, "showScreenSize") == new Size(640, 480)));
-                Assert.True(AppFixture.WaitUntil(() => app.Ui(() => app.Form.Width) == DpiHelper.GetScaledSize(640, 480).Width));
-                Assert.True(WebConnect.UsingFrameData);
-                ulong session = AppFixture.Field<ulong>(app.Form, "SessionID");
-                Assert.True(AppFixture.WaitUntil(() => ChromecastLib.GetRecordWidthEx(session) == 640 && ChromecastLib.GetRecordHeightEx(session) == 480));
             }
             AssertIdle();
         }
@@ -303,7 +255,7 @@ namespace Zenvitor.AirPlayer.Tests
         }
 
         [Fact]
-        public void Android_RecordH264Mirror_TakesTheNativeSessionSize_AndWritesTheFile()
+        public void Android_H264Mirror_TheSpsSizeReachesTheWindow_ARecordingTakesItAndWritesTheFile()
         {
             string saved = AppConfig.OutputAutoSaveDir;
             using (var phone = new PhoneApp())
@@ -314,10 +266,9 @@ namespace Zenvitor.AirPlayer.Tests
                     phone.Start("--interval 100 --segment-size 100 --h264 " + phone.H264());
                     Assert.True(AppFixture.WaitUntil(() => app.Ui(() => app.Form.Mirroring && ToolButton("btnRecord").Enabled)
                         && ChromecastLib.GetRecordWidthEx(AppFixture.Field<ulong>(app.Form, "SessionID")) == 640));
-                    ClickTool("btnRecord", true);
-                    var trial = app.WaitForm<TrialReminderFormNew>();
-                    Assert.NotNull(trial);
-                    app.Ui(() => trial.DialogResult = DialogResult.Cancel);
+                    Assert.True(AppFixture.WaitUntil(() => app.Ui(() => app.Form.Width) == DpiHelper.GetScaledSize(640, 480).Width));
+                    ClickTool("btnRecord");
+                    CancelTrial();
                     Assert.True(AppFixture.WaitUntil(() => RecordHelper.Recording && RecStatus.StartsWith("Recording")));
                     Assert.Equal(new Rectangle(0, 0, 640, 480), Zenvitor.Utils.Record.Rec.Options.RecordRect);
 

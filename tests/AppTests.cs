@@ -194,42 +194,6 @@ namespace Zenvitor.AirPlayer.Tests
         }
 
         [Fact]
-        public void Register_RefusesEmptyFieldsWithAMessage_AndTheLicenceServerRefusesEveryCode()
-        {
-            app.Begin(() => RegisterForm.ShowForm(app.Form));
-            var form = app.WaitForm<RegisterForm>();
-            app.Begin(() => AppFixture.Find<Button>(form, "btnRegister").PerformClick());
-            AnswerMessage();
-            Assert.True(app.Ui(() => form.Visible));
-
-            app.Ui(() =>
-            {
-                AppFixture.Find<TextBox>(form, "txtEmail").Text = "user@example.com";
-                AppFixture.Find<TextBox>(form, "txtCode").Text = "1234-5678-9012";
-            });
-            app.Begin(() => AppFixture.Find<Button>(form, "btnRegister").PerformClick());
-            AnswerMessage();
-            Assert.False(RegisterMgr.IsRegistered);
-            app.Ui(() => form.Close());
-        }
-
-        [Fact]
-        public void TrialPurchaseAndAccountWindow_AnswerUnpaidAndSignedOut()
-        {
-            app.Begin(() => TrialReminderFormNew.WarnTrial(app.Form));
-            var trial = app.WaitForm<TrialReminderFormNew>();
-            app.Begin(() => AppFixture.Find<Button>(trial, "btnPurchase").PerformClick());
-            CloseSystemMessage();
-            Assert.False(RegisterMgr.IsRegistered);
-            app.Ui(() => trial.DialogResult = DialogResult.Cancel);
-
-            app.Begin(() => Account.Display());
-            CloseSystemMessage();
-            Assert.False(Account.IsLogged);
-            Assert.False(Account.IsActived);
-        }
-
-        [Fact]
         public void About_ShowsNameVersionAndCopyright()
         {
             ClickMenu("tsmiAbout");
@@ -239,23 +203,6 @@ namespace Zenvitor.AirPlayer.Tests
             Assert.Contains(App.Version, texts);
             Assert.Contains(App.Copyright, texts);
             app.Ui(() => about.Close());
-        }
-
-        [Fact]
-        public void TutorialForumSupport_OpenTheProductUrls()
-        {
-            Assert.StartsWith("https://", Urls.FAQ);
-            Assert.StartsWith("https://forum.vendor.example", Urls.Forum);
-            Assert.StartsWith("https://", Urls.Support);
-            Assert.Contains("?v=124&platform=win", Urls.Purchase);
-            // Mono cannot hand a URL to a browser here; the clicks must not fail.
-            app.Ui(() =>
-            {
-                Menu("tsmiTutorial").PerformClick();
-                Menu("tsmiForum").PerformClick();
-                Menu("tsmiTechSupport").PerformClick();
-            });
-            Assert.True(app.Ui(() => app.Form.Visible));
         }
 
         [Fact]

@@ -50,6 +50,9 @@ namespace Zenvitor.AirPlayer.BaseForms
                     normalPadding = Padding;
                     Padding = Padding.Empty;
                     Bounds = Screen.FromControl(this).Bounds;
+                    // Esc leaves full screen through ProcessCmdKey, which needs the keyboard focus in this window
+                    // (under Mono it does not come back after a modal window such as the trial reminder).
+                    Focus();
                 }
                 else
                 {
