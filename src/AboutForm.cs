@@ -17,11 +17,11 @@ namespace Zenvitor.AirPlayer
             ClientSize = new Size(420, 236);
 
             AddLabel("lblAppName", App.Name, 52, Fonts.Font16Bold);
-            AddLabel("lblVersion", "Version " + App.Version, 88, null);
+            AddLabel("lblVersion", Lang.Get("Version") + " " + App.Version, 88, null);
             AddLabel("lblCopyright", App.Copyright, 116, null);
             AddLabel("lblRegInfo", RegisterMgr.IsRegistered
-                ? "Registered to: " + RegisterMgr.GetRegisteredEmailShowOnUI()
-                : "Not registered", 144, null);
+                ? Lang.Get("RegisteredTo") + " " + RegisterMgr.GetRegisteredEmailShowOnUI()
+                : Lang.Get("NotRegistered"), 144, null);
 
             Panel pnlBottom = new Panel();
             pnlBottom.Dock = DockStyle.Bottom;

@@ -37,7 +37,7 @@ namespace Zenvitor.AirPlayer
 
             Label lblStatus = new Label();
             lblStatus.Name = "lblStatus";
-            lblStatus.Text = "Downloading the Bonjour service installer...";
+            lblStatus.Text = Lang.Get("DownloadingInstaller").Replace("[#svr#]", "Bonjour");
             lblStatus.Bounds = new Rectangle(24, 52, 372, 24);
             Controls.Add(lblStatus);
 
@@ -116,7 +116,7 @@ namespace Zenvitor.AirPlayer
             catch (Exception ex)
             {
                 log.ErrorFormat("Error in running {0}, {1}.", setupFile, ex.Message);
-                MessageBoxForm.Show(this, "Could not run the Bonjour service installer.\n" + ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBoxForm.Show(this, Lang.Get("RunInstallerFailed").Replace("[#svr#]", "Bonjour") + "\n" + ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 DialogResult = DialogResult.Cancel;
             }
         }
@@ -129,7 +129,7 @@ namespace Zenvitor.AirPlayer
             }
 
             timer.Stop();
-            MessageBoxForm.Show(this, "Failed to download the Bonjour service installer.", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBoxForm.Show(this, Lang.Get("DownloadInstallerFailed").Replace("[#svr#]", "Bonjour"), Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             DialogResult = DialogResult.Cancel;
         }
 

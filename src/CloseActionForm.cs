@@ -2,13 +2,14 @@
  * Asks whether the program should exit.
  */
 using System.Windows.Forms;
+using Zenvitor.CommUtilities;
 
 namespace Zenvitor.AirPlayer
 {
     public class CloseActionForm : MessageBoxForm
     {
         private CloseActionForm()
-            : base("Do you want to exit " + App.Name + "?", App.Name, MessageBoxButtons.YesNo, MessageBoxIcon.Question)
+            : base(Lang.Get("WantToExit").Replace("[#app#]", App.Name), App.Name, MessageBoxButtons.YesNo, MessageBoxIcon.Question)
         {
         }
 

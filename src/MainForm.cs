@@ -1483,7 +1483,7 @@ namespace Zenvitor.AirPlayer
             Version currentVersion = ParseVersion(App.Version);
             if (latestVersion != null && currentVersion != null && latestVersion > currentVersion)
             {
-                string text = string.Format("A new version ({0}) is available. You are using {1}.\nDo you want to open the download page?", latestVersion, currentVersion);
+                string text = Lang.Get("NewVersion").Replace("[#new#]", latestVersion.ToString()).Replace("[#cur#]", currentVersion.ToString());
                 FormCallback ask = () =>
                 {
                     if (MessageBoxForm.Show(this, text, Lang.Get("CheckUpdate"), MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
@@ -1496,7 +1496,7 @@ namespace Zenvitor.AirPlayer
             }
             else if (manual)
             {
-                string text = latestVersion == null ? "Could not check for updates." : "You are using the latest version.";
+                string text = Lang.Get(latestVersion == null ? "UpdateCheckFailed" : "LatestVersion");
                 MessageBoxForm.Show(this, text, Lang.Get("CheckUpdate"), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }

@@ -6,6 +6,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Zenvitor.CommUtilities;
 
 namespace Zenvitor.AirPlayer
 {
@@ -21,7 +22,7 @@ namespace Zenvitor.AirPlayer
         public const int BtnIDShowInfo = 5;
 
         private static readonly string[] buttonNames = { "btnRecord", "btnFullScreen", "btnScreenCap", "btnOpenFolder", "btnDisMirror", "btnShowInfo" };
-        private static readonly string[] buttonTexts = { "Record", "Exit full screen", "Screenshot", "Open folder", "Disconnect", "Info" };
+        private static readonly string[] buttonKeys = { "Record", "ExitFullScreen", "Screenshot", "OpenFolder", "Disconnect", "Info" };
 
         private readonly Button[] buttons = new Button[buttonNames.Length];
         private readonly bool[] shown = { true, false, true, true, true, false };
@@ -43,7 +44,6 @@ namespace Zenvitor.AirPlayer
                 int id = i;
                 Button btn = new Button();
                 btn.Name = buttonNames[i];
-                btn.Text = buttonTexts[i];
                 btn.FlatStyle = FlatStyle.Flat;
                 btn.FlatAppearance.BorderSize = 0;
                 btn.TabStop = false;
@@ -55,7 +55,6 @@ namespace Zenvitor.AirPlayer
                         OnMouseLeave(e);
                     }
                 };
-                toolTip.SetToolTip(btn, buttonTexts[i]);
                 buttons[i] = btn;
                 Controls.Add(btn);
             }
@@ -93,6 +92,18 @@ namespace Zenvitor.AirPlayer
                     ShowOverOwner();
                 }
             }
+        }
+
+        /// <summary>
+        /// Not in the constructor: the form is made before the language layer is set up and before
+        /// Program's LanguageChanged handler, which must run first.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            OnLanguageChanged();
+            LanguageHelper.LanguageChanged += OnLanguageChanged;
+            Disposed += (s, a) => LanguageHelper.LanguageChanged -= OnLanguageChanged;
         }
 
         protected override bool ShowWithoutActivation
@@ -175,6 +186,17 @@ namespace Zenvitor.AirPlayer
                     buttons[i].Location = new Point(x, (ClientSize.Height - buttons[i].Height) / 2);
                     x += buttons[i].Width + gap;
                 }
+            }
+        }
+
+        /// <summary>
+        /// While a recording runs, the record button says stop, as MainForm sets it.
+        /// </summary>
+        private void OnLanguageChanged()
+        {
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                SetButtonTooltipText(i, Lang.Get(i == BtnIDRecord && RecordHelper.Recording ? "StopRecording" : buttonKeys[i]));
             }
         }
 

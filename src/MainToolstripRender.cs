@@ -59,6 +59,7 @@ namespace Zenvitor.AirPlayer
             {
                 e.TextColor = e.Item.Selected ? Color.White : Color.FromArgb(153, 153, 153);
             }
+            e.TextFormat |= TextFormatFlags.NoClipping; // Mono clipped the umlaut dots above the one-line TextRectangle.
             base.OnRenderItemText(e);
         }
 

@@ -145,7 +145,7 @@ namespace Zenvitor.AirPlayer
                 case DialogResult.Cancel:
                     return Lang.Get("Cancel");
                 default:
-                    return result.ToString();
+                    return Lang.Get(result.ToString());
             }
         }
     }

@@ -22,17 +22,17 @@ namespace Zenvitor.AirPlayer
             ClientSize = new Size(440, 240);
 
             string state = RegisterMgr.IsRegistered
-                ? "Registered to: " + RegisterMgr.GetRegisteredEmailShowOnUI()
-                : string.Format("Trial days left: {0}", RegisterMgr.TrialDaysLeft);
+                ? Lang.Get("RegisteredTo") + " " + RegisterMgr.GetRegisteredEmailShowOnUI()
+                : Lang.Get("TrialDaysLeft").Replace("[#days#]", RegisterMgr.TrialDaysLeft.ToString());
             AddLabel("lblTrialDays", state, new Rectangle(24, 52, 392, 24));
 
-            AddLabel("lblEmail", "E-mail:", new Rectangle(24, 96, 120, 24));
+            AddLabel("lblEmail", Lang.Get("Email"), new Rectangle(24, 96, 120, 24));
             txtEmail = new TextBox();
             txtEmail.Name = "txtEmail";
             txtEmail.Bounds = new Rectangle(150, 96, 266, 24);
             Controls.Add(txtEmail);
 
-            AddLabel("lblCode", "Licence code:", new Rectangle(24, 136, 120, 24));
+            AddLabel("lblCode", Lang.Get("LicenceCode"), new Rectangle(24, 136, 120, 24));
             txtCode = new TextBox();
             txtCode.Name = "txtCode";
             txtCode.Bounds = new Rectangle(150, 136, 266, 24);
@@ -81,18 +81,18 @@ namespace Zenvitor.AirPlayer
             string code = txtCode.Text.Trim();
             if (email.Length == 0 || code.Length == 0)
             {
-                MessageBoxForm.Show(this, "Please enter your e-mail address and your licence code.", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBoxForm.Show(this, Lang.Get("EnterEmailAndCode"), Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
             if (RegisterMgr.Register(email, code))
             {
-                MessageBoxForm.Show(this, "Thank you! The program is registered.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBoxForm.Show(this, Lang.Get("RegisterSuccess"), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 DialogResult = DialogResult.OK;
             }
             else
             {
-                MessageBoxForm.Show(this, "Registration failed: the licence code is not valid for this e-mail address.", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBoxForm.Show(this, Lang.Get("RegisterFailed"), Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

@@ -185,12 +185,14 @@ namespace Zenvitor.AirPlayer.Tests
                 Assert.Equal("German", AppConfig.AppLanguage);
                 Assert.Equal("Optionen", app.Ui(() => Menu("tsmiOptions").Text));
                 Assert.Equal("Bereit", RecStatus);
+                Assert.Equal("Bildschirmfoto", app.Ui(() => ToolButton("btnScreenCap").Text));
             }
             finally
             {
                 app.Ui(() => lang.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "English").PerformClick());
             }
             Assert.Equal("Options", app.Ui(() => Menu("tsmiOptions").Text));
+            Assert.Equal("Screenshot", app.Ui(() => ToolButton("btnScreenCap").Text));
         }
 
         [Fact]
