@@ -124,11 +124,6 @@ namespace Zenvitor.AirPlayer
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), App.DataDirName); }
         }
 
-        /// <summary>
-        /// The folder last handed to OpenDirectory (kept even when opening it fails).
-        /// </summary>
-        public static string LastOpenedDirectory { get; private set; }
-
         public static bool DriveOfPathExist(string path)
         {
             try
@@ -147,7 +142,6 @@ namespace Zenvitor.AirPlayer
         /// </summary>
         public static void OpenDirectory(string dir, string selectedFile = "")
         {
-            LastOpenedDirectory = dir;
             try
             {
                 Process.Start("explorer.exe", string.IsNullOrEmpty(selectedFile) ? "\"" + dir + "\"" : "/select,\"" + selectedFile + "\"");

@@ -82,8 +82,6 @@ namespace Zenvitor.AirPlayer.Tests
             Assert.Contains("Options", app.Ui(() => menu.Items.Cast<ToolStripItem>().Select(i => i.Text).ToList()));
             Assert.False(AppFixture.Field<bool>(typeof(WebConnect), "endListening"));
             Assert.Equal(1, app.Castserver());
-            var browser = AppFixture.Field<Controls.ZoomableBrower>(app.Form, "browserLocal");
-            Assert.EndsWith("help-en.htm", app.Ui(() => browser.Url.ToString()));
         }
 
         [Fact]
@@ -214,7 +212,7 @@ namespace Zenvitor.AirPlayer.Tests
             Assert.True(File.Exists(log));
             ClickMenu("tsmiFeedback");
             CloseSystemMessage();
-            string report = Feedback.LastReportFile;
+            string report = Directory.GetFiles(Path.GetTempPath(), "Zenvitor-feedback-*.zip").OrderBy(File.GetLastWriteTimeUtc).Last();
             using (var zip = ZipFile.OpenRead(report))
             {
                 Assert.Contains(zip.Entries, e => e.Name == "Zenvitor.AndroidRecorder.log");

@@ -14,23 +14,6 @@ namespace Zenvitor.AirPlayer.Controls
         private const int OLECMDEXECOPT_DONTPROMPTUSER = 2;
 
         private ILog log = LogManager.GetLogger(typeof(ZoomableBrower));
-        private Uri navigatedUrl;
-
-        /// <summary>
-        /// The page shown. Without a browser engine (Mono) the base Url stays empty, so the address
-        /// last given to Navigate stands in.
-        /// </summary>
-        public new Uri Url
-        {
-            get { return base.Url ?? navigatedUrl; }
-            set { base.Url = value; }
-        }
-
-        public new void Navigate(string urlString)
-        {
-            Uri.TryCreate(urlString, UriKind.RelativeOrAbsolute, out navigatedUrl);
-            base.Navigate(urlString);
-        }
 
         /// <summary>
         /// The managed WebBrowser has no zoom; the browser engine's ExecWB does it where there is one

@@ -151,8 +151,6 @@ namespace Zenvitor.CommUtilities
         public static string UserAppLogDir { get { return Path.Combine(UserAppDataDir, "log"); } }
 
         public static string CommUtilitiesLogFile { get { return Path.Combine(UserAppLogDir, "Zenvitor.CommUtilities.log"); } }
-
-        public static string LogFile { get { return Path.Combine(UserAppLogDir, "Zenvitor.App.log"); } }
     }
 
     /// <summary>
@@ -162,8 +160,6 @@ namespace Zenvitor.CommUtilities
     public static class Feedback
     {
         private static readonly List<string> files = new List<string>();
-
-        public static string LastReportFile { get; private set; }
 
         // The flag is true only for the service log; the report treats every file alike.
         public static void AddLogFile(string path, bool flag)
@@ -202,7 +198,6 @@ namespace Zenvitor.CommUtilities
                     }
                 }
             }
-            LastReportFile = report;
             MessageBox.Show("The feedback service is not available here. The report was saved to:\n" + report, "Feedback", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
     }
