@@ -72,12 +72,9 @@ namespace Zenvitor.CommUtilities.Native.Unlimited
 {
     public static class NativeUnlimited
     {
-        public static bool AuthorizeChecked { get; private set; }
-
         // There is no Unlimited launcher here, so the check finds none.
         public static void AuthorizeCheck(bool flag)
         {
-            AuthorizeChecked = true;
         }
 
         public static bool LaunchedByUnlimited { get { return false; } }

@@ -58,10 +58,10 @@ function frameUnit(unit, segmentSize) {
 
 function startPhone(options) {
     const o = Object.assign({ jpeg: [], interval: 200, idCode: 1, discoveryPort: 0, channelPort: 0, mirrorPort: 0,
-        segmentSize: 16384, closeAfter: 0, malformed: false, manual: false, print: () => {} }, options);
+        segmentSize: 16384, closeAfter: 0, malformed: false, manual: false }, options);
     o.version = Number(o.version || (o.h264 ? 211 : 200));
     const phone = new events.EventEmitter();
-    const say = (line) => { o.print(line); phone.emit('line', line); };
+    const say = (line) => { o.print(line); };
     const frames = o.h264 ? splitAnnexB(fs.readFileSync(o.h264)).map(u => ({ data: u, h264: true }))
         : [].concat(o.jpeg).map(f => { const data = fs.readFileSync(f); return Object.assign({ data }, jpegSize(data)); });
     if (frames.length === 0) throw new Error('no frames: give --jpeg files or --h264 file');
@@ -105,7 +105,6 @@ function startPhone(options) {
         let key = q < 0 ? '' : req.url.slice(q + 5);
         try { key = decodeURIComponent(key); } catch (e) { /* keep it raw */ }
         say('channel connected ' + key);
-        phone.emit('channel', key);
         let first = true;
         ws.on('message', (data) => {
             const text = data.toString();
@@ -113,7 +112,6 @@ function startPhone(options) {
             try { msg = JSON.parse(text) || {}; } catch (e) { /* not json */ }
             if (msg.Action === 'NotifyCastServer') {
                 say('notify castserver ' + msg.CastServerStarted);
-                phone.emit('notify', msg.CastServerStarted);
             } else {
                 say('channel message ' + text);
             }
@@ -123,14 +121,12 @@ function startPhone(options) {
         ws.on('close', () => {
             if (channel === ws) channel = null;
             say('channel closed');
-            phone.emit('channel-closed');
             if (!closing) discover();
         });
     });
 
     mirrorServer.on('connection', (ws) => {
         say('mirror connected');
-        phone.emit('mirror');
         let k = 0;
         const sendNext = () => {
             if (ws.readyState !== ws.OPEN || closing) return;
@@ -141,11 +137,9 @@ function startPhone(options) {
                 parts.forEach(p => ws.send(p));
                 const type = f.data[4] & 0x1f;
                 say(`unit ${sent} ${NAL_NAMES[type] || 'nal' + type} ${f.data.length} bytes ${parts.length} segments`);
-                phone.emit('frame', sent, type, f.data.length);
             } else {
                 ws.send(f.data);
                 say(`frame ${sent} ${f.width}x${f.height}`);
-                phone.emit('frame', sent, f.width, f.height);
             }
             if (o.closeAfter > 0 && sent >= o.closeAfter) phone.close();
         };
@@ -159,14 +153,12 @@ function startPhone(options) {
             if (m) {
                 ws.send(Buffer.from('cmd-HeartBeat-Resp:' + m[1]));
                 say('heartbeat ' + m[1]);
-                phone.emit('heartbeat', Number(m[1]));
                 return;
             }
             m = /^cmd-Resolution-Req:(\d+)/.exec(text);
             if (m) {
                 ws.send(Buffer.from('cmd-Resolution-Resp:' + m[1]));
                 say('resolution request ' + m[1]);
-                phone.emit('resolution', Number(m[1]));
                 return;
             }
             say('mirror message ' + text);
@@ -175,17 +167,10 @@ function startPhone(options) {
             clearInterval(timer);
             timers.delete(timer);
             say('mirror closed');
-            phone.emit('mirror-closed');
         });
     });
 
     phone.startCast = startCast;
-    // seen[event] holds the arguments of the event's latest emit; waitFor resolves at once if it already happened.
-    phone.seen = {};
-    const emit = phone.emit.bind(phone);
-    phone.emit = (name, ...args) => { phone.seen[name] = args; return emit(name, ...args); };
-    phone.waitFor = (name) => (name in phone.seen ? Promise.resolve(phone.seen[name]) : events.once(phone, name));
-    phone.next = (name) => events.once(phone, name);
     // Closes both sockets as a phone that stops casting would; resolves when everything is shut.
     phone.close = () => {
         if (closing) return closing;
@@ -203,12 +188,11 @@ function startPhone(options) {
             .then(() => { say('closed'); phone.emit('closed'); });
         return closing;
     };
-    phone.ready = Promise.all([channelServer, mirrorServer].map(s => events.once(s, 'listening'))).then(() => {
+    Promise.all([channelServer, mirrorServer].map(s => events.once(s, 'listening'))).then(() => {
         phone.channelPort = channelServer.address().port;
         phone.mirrorPort = mirrorServer.address().port;
         say(`ready channel ${phone.channelPort} mirror ${phone.mirrorPort}`);
         discover();
-        return phone;
     });
     return phone;
 }
@@ -229,8 +213,6 @@ function parseArgs(argv) {
     }
     return o;
 }
-
-module.exports = { startPhone, splitAnnexB, frameUnit, jpegSize };
 
 if (require.main === module) {
     const phone = startPhone(Object.assign(parseArgs(process.argv.slice(2)), { print: (l) => console.log(l) }));

@@ -253,14 +253,8 @@ API int GetPrivateProfileStringW(const WCHAR *app, const WCHAR *key, const WCHAR
     return n;
 }
 
-API int GetPrivateProfileString(const WCHAR *app, const WCHAR *key, const WCHAR *def,
-                                WCHAR *ret, int size, const WCHAR *file)
-{
-    return GetPrivateProfileStringW(app, key, def, ret, size, file);
-}
-
-/* Sets key=val in section app, keeping the file's other lines and order; a NULL val deletes the
-   key, a NULL key the whole section. Creates the file when it does not exist. */
+/* Sets key=val in section app, keeping the file's other lines and order.
+   Creates the file when it does not exist. */
 API int WritePrivateProfileStringW(const WCHAR *app, const WCHAR *key, const WCHAR *val,
                                    const WCHAR *file)
 {
@@ -290,15 +284,7 @@ API int WritePrivateProfileStringW(const WCHAR *app, const WCHAR *key, const WCH
         l.count += 2;
         entry = NULL;
     }
-    else if (has && !k)
-    {
-        /* the header line and everything up to the next section */
-        for (i = start - 1; i < end; i++)
-            free(l.line[i]);
-        memmove(l.line + start - 1, l.line + end, (l.count - end) * sizeof(char *));
-        l.count -= end - start + 1;
-    }
-    else if (!has)
+    else if (!entry)
         changed = 0;
     else if (has)
     {
@@ -311,12 +297,6 @@ API int WritePrivateProfileStringW(const WCHAR *app, const WCHAR *key, const WCH
             l.line[at] = entry;
             entry = NULL;
         }
-        else if (at >= 0)
-        {
-            free(l.line[at]);
-            memmove(l.line + at, l.line + at + 1, (l.count - at - 1) * sizeof(char *));
-            l.count--;
-        }
         else if (entry)
         {
             /* after the section's last non-blank line */
@@ -328,8 +308,6 @@ API int WritePrivateProfileStringW(const WCHAR *app, const WCHAR *key, const WCH
             l.count++;
             entry = NULL;
         }
-        else
-            changed = 0;
     }
     if (changed)
     {
@@ -350,12 +328,6 @@ API int WritePrivateProfileStringW(const WCHAR *app, const WCHAR *key, const WCH
     free(a);
     free(k);
     return ok;
-}
-
-API int WritePrivateProfileString(const WCHAR *app, const WCHAR *key, const WCHAR *val,
-                                  const WCHAR *file)
-{
-    return WritePrivateProfileStringW(app, key, val, file);
 }
 
 /* ---- kernel32: memory ---- */
@@ -386,11 +358,6 @@ API intptr_t SendMessageW(void *hwnd, unsigned int msg, intptr_t wparam, void *l
 {
     (void)hwnd, (void)msg, (void)wparam, (void)lparam;
     return 0;
-}
-
-API intptr_t SendMessage(void *hwnd, unsigned int msg, intptr_t wparam, void *lparam)
-{
-    return SendMessageW(hwnd, msg, wparam, lparam);
 }
 
 /* ---- user32/gdi32: device contexts and DIB sections ---- */
@@ -636,23 +603,6 @@ static int blt_from_window(Bitmap *dst, int x, int y, int w, int h, Window win, 
     return ok && !x_failed;
 }
 
-static void blt_from_bitmap(Bitmap *dst, int x, int y, int w, int h, Bitmap *src, int sx, int sy)
-{
-    int cx = sx, cy = sy, cw = w, ch = h;
-    if (!intersect(&cx, &cy, &cw, &ch, 0, 0, src->width, src->height) ||
-        !intersect(&cx, &cy, &cw, &ch, sx - x, sy - y, sx - x + dst->width, sy - y + dst->height))
-        return;
-    for (int j = 0; j < ch; j++)
-        for (int i = 0; i < cw; i++)
-        {
-            unsigned char *s = pixel(src, cx + i, cy + j);
-            unsigned char *d = pixel(dst, x + cx - sx + i, y + cy - sy + j);
-            memmove(d, s, 3);
-            if (dst->bpp == 32)
-                d[3] = src->bpp == 32 ? s[3] : 0xFF;
-        }
-}
-
 #define SRCCOPY 0x00CC0020
 
 /* Only SRCCOPY (CAPTUREBLT / NOMIRRORBITMAP flags ignored), into a memory DC's DIB section. */
@@ -663,8 +613,5 @@ API int BitBlt(Dc *dest, int x, int y, int w, int h, Dc *src, int sx, int sy, ui
         return 0;
     if (src->type == WINDOW_DC)
         return blt_from_window(dest->selected, x, y, w, h, src->window, sx, sy);
-    if (src->type != MEMORY_DC || src->selected == &stock_bitmap)
-        return 0;
-    blt_from_bitmap(dest->selected, x, y, w, h, src->selected, sx, sy);
-    return 1;
+    return 0;
 }
