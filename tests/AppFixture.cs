@@ -122,7 +122,8 @@ namespace Zenvitor.AirPlayer.Tests
             var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
             while (DateTime.UtcNow < end)
             {
-                try { if (condition()) return true; } catch (InvalidOperationException) { }
+                // Under Mono, Control.Invoke hands an exception on wrapped in a TargetInvocationException.
+                try { if (condition()) return true; } catch (Exception e) when ((e.InnerException ?? e) is InvalidOperationException) { }
                 Thread.Sleep(50);
             }
             return condition();

@@ -25,6 +25,8 @@ namespace Zenvitor.AirPlayer.Tests
         private void ClickTool(string name)
         {
             var button = ToolButton(name);
+            // The tool bar shows on the picture once the session is on (the first Android frame sets Mirroring).
+            Assert.True(AppFixture.WaitUntil(() => app.Ui(() => button.Enabled && (app.Form.Mirroring || app.Form.Playing))));
             app.Begin(() =>
             {
                 typeof(Control).GetMethod("OnMouseEnter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(PicView, new object[] { EventArgs.Empty });
