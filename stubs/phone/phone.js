@@ -61,7 +61,7 @@ function startPhone(options) {
         segmentSize: 16384, closeAfter: 0, malformed: false, manual: false }, options);
     o.version = Number(o.version || (o.h264 ? 211 : 200));
     const phone = new events.EventEmitter();
-    const say = (line) => { o.print(line); };
+    const say = o.print;
     const frames = o.h264 ? splitAnnexB(fs.readFileSync(o.h264)).map(u => ({ data: u, h264: true }))
         : [].concat(o.jpeg).map(f => { const data = fs.readFileSync(f); return Object.assign({ data }, jpegSize(data)); });
     if (frames.length === 0) throw new Error('no frames: give --jpeg files or --h264 file');
