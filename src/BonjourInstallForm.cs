@@ -16,8 +16,7 @@ namespace Zenvitor.AirPlayer
     public class BonjourInstallForm : PopupFrameForm
     {
         /// <summary>
-        /// DownloadHelper raises no event when its request throws (it only logs), so a download
-        /// that has shown no progress for this long counts as failed.
+        /// A download that has shown no progress for this long counts as failed.
         /// </summary>
         private const int IdleTimeoutSeconds = 25;
 

@@ -68,6 +68,8 @@ namespace Zenvitor.AirPlayer
                 catch (Exception ex)
                 {
                     log.Error("Error in downloading: " + ex.Message);
+                    Downloading = false;
+                    DownloadFailed(this, EventArgs.Empty);
                 }
             });
             thrd.Start();
@@ -96,6 +98,7 @@ namespace Zenvitor.AirPlayer
             if (total <= 0)
             {
                 log.Warn("Total bytes is 0.");
+                response.Close();
                 DownloadFailed(this, EventArgs.Empty);
                 Downloading = false;
                 return;

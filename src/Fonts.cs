@@ -74,6 +74,7 @@ namespace Zenvitor.AirPlayer
             {
                 return;
             }
+            curFontFamily = fontFamily;
 
             Font11 = CreateFont(fontFamily, 8, FontStyle.Regular, GraphicsUnit.Point);
             Font12 = CreateFont(fontFamily, 9, FontStyle.Regular, GraphicsUnit.Point);

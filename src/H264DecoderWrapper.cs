@@ -50,10 +50,7 @@ namespace Zenvitor.AirPlayer
 					Marshal.Copy(pOutData, array, 0, iOutLen);
 					try
 					{
-						using (MemoryStream stream = new MemoryStream(array))
-						{
-							return Image.FromStream(stream);
-						}
+						return Image.FromStream(new MemoryStream(array));
 					}
 					finally
 					{

@@ -55,6 +55,7 @@ namespace Zenvitor.AirPlayer
             }
             finally
             {
+                showingInstance?.Dispose();
                 showingInstance = null;
             }
         }
@@ -281,6 +282,7 @@ namespace Zenvitor.AirPlayer
                     txtOutputFolder.Text = fileDialog.SelectedPath;
                 }
             }
+            fileDialog.Dispose();
         }
 
         private void LoadVisualStyles()

@@ -233,7 +233,14 @@ namespace Zenvitor.AirPlayer
                 }
                 return image;
             }
-            catch { }
+            catch (Exception ex)
+            {
+                log.Error("Error in creating watermark image: " + ex.Message);
+            }
+            finally
+            {
+                wmFont.Dispose();
+            }
             return null;
         }
         private static void OnRecStart(string sessionID)

@@ -184,6 +184,10 @@ namespace Zenvitor.AirPlayer
 					log.ErrorFormat("Error in run bonjour install file, {0}, {1}.", process.StartInfo.FileName, ex.Message);
 					result = false;
 				}
+				finally
+				{
+					process.Dispose();
+				}
 			}
 			if (!result)
 			{

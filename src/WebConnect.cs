@@ -52,7 +52,8 @@ namespace Zenvitor.AirPlayer
                 {
                     endListening = false;
                     //listen on 4486 and 34486.
-                    UdpClient udpClient = CreateUdpClient(4486) ?? CreateUdpClient(34486);
+                    UdpClient udpClient = CreateUdpClient(4486) ?? CreateUdpClient(34486) ?? throw new InvalidOperationException("No discovery port could be opened.");
+                    udpClient.Client.ReceiveTimeout = 1000;
                     IPEndPoint endPoint = new IPEndPoint(IPAddress.Any, 0);
 
                     while (!endListening)
@@ -81,7 +82,7 @@ namespace Zenvitor.AirPlayer
                     log.Error("Error in listening: " + e.Message);
                 }
 
-                endListening = false;
+                endListening = true;
                 log.Info("Listening stopped.");
             });
         }
@@ -148,7 +149,7 @@ namespace Zenvitor.AirPlayer
             int port = 0;
             if (!int.TryParse(portStr, out port))
             {
-                log.ErrorFormat("Invalid port: {0}, will not start data socket.", port);
+                log.ErrorFormat("Invalid port: {0}, will not start data socket.", portStr);
                 return false;
             }
 
@@ -743,10 +744,7 @@ namespace Zenvitor.AirPlayer
             Image img = null;
             try
             {
-                using (MemoryStream stream = new MemoryStream(e.Data))
-                {
-                    img = System.Drawing.Image.FromStream(stream);
-                }
+                img = System.Drawing.Image.FromStream(new MemoryStream(e.Data));
             }
             catch (Exception ex)
             {

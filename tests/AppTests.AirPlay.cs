@@ -232,7 +232,7 @@ namespace Zenvitor.AirPlayer.Tests
                     int processing = status.Texts.FindLastIndex(t => Regex.IsMatch(t, @"^Processing \d+%$"));
                     Assert.InRange(processing, status.Texts.FindLastIndex(t => t.StartsWith("Recording:")) + 1, status.Texts.LastIndexOf("Ready") - 1);
                 }
-                Assert.True(AppFixture.WaitUntil(() => { using (var log = new StreamReader(File.Open(Path.Combine(AppConfig.UserAppDataPath, "log", "Zenvitor.AndroidRecorder.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) return log.ReadToEnd().Contains("Failed to open " + output + ","); }));
+                Assert.True(AppFixture.WaitUntil(() => LogText().Contains("Failed to open " + output + ",")));
                 Assert.Equal("Start recording", app.Ui(() => ToolButton("btnRecord").Text));
             }
             finally

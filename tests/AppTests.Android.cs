@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -148,7 +149,7 @@ namespace Zenvitor.AirPlayer.Tests
         }
 
         [Fact]
-        public void Android_Discovery_OpensTheChannelAndTellsTheCastServerState_MalformedIsIgnored()
+        public void Android_Discovery_OpensTheChannelAndTellsTheCastServerState_MalformedIsIgnored_RestartsAfterStopAll()
         {
             using (var bad = new PhoneApp())
             {
@@ -169,6 +170,18 @@ namespace Zenvitor.AirPlayer.Tests
                 phone.Send("close");
                 phone.Expect("closed");
                 Assert.True(AppFixture.WaitUntil(() => !HasChannel(phone)));
+            }
+            AssertIdle();
+
+            // Stopped with no phone about, listening ends; started again, it finds a phone.
+            int stopped = Regex.Matches(LogText(), "Listening stopped").Count;
+            WebConnect.StopAll();
+            Assert.True(AppFixture.WaitUntil(() => Regex.Matches(LogText(), "Listening stopped").Count > stopped, 5000), "stopped");
+            WebConnect.StartListening();
+            using (var phone = new PhoneApp())
+            {
+                phone.Start("--manual --jpeg " + phone.Jpeg(480, 800, Color.Red));
+                phone.Expect("channel connected");
             }
             AssertIdle();
         }

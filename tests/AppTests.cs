@@ -60,6 +60,15 @@ namespace Zenvitor.AirPlayer.Tests
             return text;
         }
 
+        /// <summary>The program's log so far.</summary>
+        private static string LogText()
+        {
+            using (var log = new StreamReader(File.Open(Path.Combine(AppConfig.UserAppDataPath, "log", "Zenvitor.AndroidRecorder.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return log.ReadToEnd();
+            }
+        }
+
         /// <summary>Waits for a plain system message box (the stand-ins' windows) and closes it.</summary>
         private void CloseSystemMessage()
         {
@@ -85,7 +94,7 @@ namespace Zenvitor.AirPlayer.Tests
         }
 
         [Fact]
-        public void AirPlayStartFailure_OpensBonjourDialogForResult1_AndNamesOtherCodes()
+        public void AirPlayStartFailure_OpensBonjourDialogForResult1_WhoseFailedDownloadIsTold_AndNamesOtherCodes()
         {
             var start = typeof(MainForm).GetMethod("StartAirPlay", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             var stop = typeof(MainForm).GetMethod("StopAirplay", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
@@ -101,7 +110,22 @@ namespace Zenvitor.AirPlayer.Tests
                 start.Invoke(app.Form, new object[] { true });
                 var dialog = app.WaitForm<ServiceStartFailedForm>();
                 Assert.NotNull(dialog);
-                app.Ui(() => dialog.Close());
+                // Start service: the installer's download cannot connect (the proxy is a closed local port),
+                // which is told at once, not after the dialog's idle time-out.
+                var proxy = System.Net.WebRequest.DefaultWebProxy;
+                System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:" + AppFixture.FreeTcpPort());
+                try
+                {
+                    app.Begin(() => AppFixture.Find<Button>(dialog, "btnStartService").PerformClick());
+                    Assert.Equal(Lang.Get("InstallServiceTip").Replace("[#svr#]", "Bonjour"), AnswerMessage("btnYes"));
+                    Assert.Equal(Lang.Get("DownloadInstallerFailed").Replace("[#svr#]", "Bonjour"), AnswerMessage());
+                }
+                finally
+                {
+                    System.Net.WebRequest.DefaultWebProxy = proxy;
+                    app.Ui(() => Application.OpenForms.OfType<BonjourInstallForm>().ToList().ForEach(f => f.Close()));
+                    app.Ui(() => dialog.Close());
+                }
             }
             finally
             {
