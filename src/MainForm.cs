@@ -208,10 +208,10 @@ namespace Zenvitor.AirPlayer
             mainToolFrom.ButtonClick += mainToolFrom_ButtonClick;
             UpdateSubFormsBounds();
 
-            this.LocationChanged += (g, f) => UpdateSubFormsBounds();
-            this.SizeChanged += (h, f) => UpdateSubFormsBounds();
+            this.LocationChanged += (s, a) => UpdateSubFormsBounds();
+            this.SizeChanged += (s, a) => UpdateSubFormsBounds();
 
-            RecordHelper.RecordingChanged += (i, f) =>
+            RecordHelper.RecordingChanged += (s, a) =>
             {
                 if (RecordHelper.Recording)
                 {
@@ -321,8 +321,7 @@ namespace Zenvitor.AirPlayer
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
             bool handled = false;
-            const int VkEscape = 27;
-            if ((int)keyData == VkEscape && FullScreened)
+            if (keyData == Keys.Escape && FullScreened)
             {
                 FullScreened = false;
                 handled = true;
@@ -696,12 +695,12 @@ namespace Zenvitor.AirPlayer
                         WebConnect.NotifyCastServerStarted(true);
                         return;
                     }
-                    if (ret == 7)
+                    if (ret == (int)ChromecastLib.StartRetCode.ErrorCode_StartMiracastServerFail)
                     {
                         log.Warn("Failed to start miracast server");
                     }
 
-                    if (ret == 1)
+                    if (ret == (int)ChromecastLib.StartRetCode.ErrorCode_AppleServiceNotRunning)
                     {
                         if (ServiceHelper.HasService(ChromecastLib.BonjourService) && ServiceHelper.IsAdministratorRun())
                         {
@@ -794,7 +793,7 @@ namespace Zenvitor.AirPlayer
                 return;
             }
 
-            if (reason != 1)
+            if (reason != (int)ChromecastLib.StartRetCode.ErrorCode_AppleServiceNotRunning)
             {
                 var message = string.Format("{0}\n{1}", Lang.Get("FailStartAirPlaySvr"), reason);
                 MessageBoxForm.Show(this, message, App.Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -948,7 +947,7 @@ namespace Zenvitor.AirPlayer
             }
 
             var webMiraData = sender as WebMiraData;
-            SessionID = (ulong)(webMiraData?.SessionID ?? ulong.MaxValue);
+            SessionID = webMiraData?.SessionID ?? INVALID_SESSION_ID;
             MirroringType = MirrorType.WebSocket;
 
             this.SafeInvokeCallback(new FormCallback(() =>
@@ -1543,16 +1542,16 @@ namespace Zenvitor.AirPlayer
             mainToolFrom.Owner = mainStatusForm.Owner = this;
 
             mainToolFrom.Visible = mainStatusForm.Visible = false;
-            this.Resize += (e, f) => { mainToolFrom.Visible = mainStatusForm.Visible = !(this.WindowState == FormWindowState.Minimized); };
-            this.VisibleChanged += (e, f) =>
+            this.Resize += (s, e) => { mainToolFrom.Visible = mainStatusForm.Visible = !(this.WindowState == FormWindowState.Minimized); };
+            this.VisibleChanged += (s, e) =>
             {
                 if (!this.Visible)
                 {
                     mainToolFrom.Visible = mainStatusForm.Visible = false;
                 }
             };
-            mainToolFrom.MouseLeave += (e, f) => CheckToolStatusShow();
-            mainStatusForm.MouseLeave += (e, f) => CheckToolStatusShow();
+            mainToolFrom.MouseLeave += (s, e) => CheckToolStatusShow();
+            mainStatusForm.MouseLeave += (s, e) => CheckToolStatusShow();
         }
 
         private void CheckToolStatusShow()
