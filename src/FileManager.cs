@@ -35,13 +35,13 @@ namespace Zenvitor.AirPlayer
 			{
 				using (FileStream inputStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
 				{
-					MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-					byte[] array = mD5CryptoServiceProvider.ComputeHash(inputStream);
+					MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+					byte[] hash = md5.ComputeHash(inputStream);
 					inputStream.Close();
 					StringBuilder stringBuilder = new StringBuilder();
-					for (int i = 0; i < array.Length; i++)
+					for (int i = 0; i < hash.Length; i++)
 					{
-						stringBuilder.Append(array[i].ToString(upperCase ? "X2" : "x2"));
+						stringBuilder.Append(hash[i].ToString(upperCase ? "X2" : "x2"));
 					}
 					return stringBuilder.ToString();
 				}

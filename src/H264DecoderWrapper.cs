@@ -36,21 +36,19 @@ namespace Zenvitor.AirPlayer
 
 		public static Image DecodeDataAsBitmap(int sessionID, byte[] data)
 		{
-			int num = Marshal.SizeOf(data[0]) * data.Length;
-			IntPtr intPtr = Marshal.AllocHGlobal(num);
+			int inLen = Marshal.SizeOf(data[0]) * data.Length;
+			IntPtr pInData = Marshal.AllocHGlobal(inLen);
 			try
 			{
-				Marshal.Copy(data, 0, intPtr, data.Length);
-				IntPtr pOutData = default(IntPtr);
-				int iOutLen = 0;
-				DecodeToBmpData(sessionID, intPtr, num, out pOutData, out iOutLen);
+				Marshal.Copy(data, 0, pInData, data.Length);
+				DecodeToBmpData(sessionID, pInData, inLen, out IntPtr pOutData, out int iOutLen);
 				if (pOutData != IntPtr.Zero && iOutLen > 0)
 				{
-					byte[] array = new byte[iOutLen];
-					Marshal.Copy(pOutData, array, 0, iOutLen);
+					byte[] bmpData = new byte[iOutLen];
+					Marshal.Copy(pOutData, bmpData, 0, iOutLen);
 					try
 					{
-						return Image.FromStream(new MemoryStream(array));
+						return Image.FromStream(new MemoryStream(bmpData));
 					}
 					finally
 					{
@@ -64,20 +62,20 @@ namespace Zenvitor.AirPlayer
 			}
 			finally
 			{
-				Marshal.FreeHGlobal(intPtr);
+				Marshal.FreeHGlobal(pInData);
 			}
 			return null;
 		}
 
 		public static IntPtr DecodeDataAsAVFrame(int sessionID, byte[] data, out int width, out int height)
 		{
-			width = (height = 0);
-			int num = Marshal.SizeOf(data[0]) * data.Length;
-			IntPtr intPtr = Marshal.AllocHGlobal(num);
+			width = height = 0;
+			int inLen = Marshal.SizeOf(data[0]) * data.Length;
+			IntPtr pInData = Marshal.AllocHGlobal(inLen);
 			try
 			{
-				Marshal.Copy(data, 0, intPtr, data.Length);
-				DecodeToFrameData(sessionID, intPtr, num, out IntPtr pOutData, out width, out height);
+				Marshal.Copy(data, 0, pInData, data.Length);
+				DecodeToFrameData(sessionID, pInData, inLen, out IntPtr pOutData, out width, out height);
 				return pOutData;
 			}
 			catch (Exception ex)
@@ -86,7 +84,7 @@ namespace Zenvitor.AirPlayer
 			}
 			finally
 			{
-				Marshal.FreeHGlobal(intPtr);
+				Marshal.FreeHGlobal(pInData);
 			}
 			return IntPtr.Zero;
 		}

@@ -896,12 +896,12 @@ namespace Zenvitor.AirPlayer
         private ulong IPAddressPortToUlong(IPAddress ipAddress, int port)
         {
             var ips = ipAddress.ToString().Split(new char[] { '.' });
-            ulong group3 = (ulong.Parse(ips[0]) << 56 |
+            ulong ipBits = ulong.Parse(ips[0]) << 56 |
                 ulong.Parse(ips[1]) << 48 |
                 ulong.Parse(ips[2]) << 40 |
-                ulong.Parse(ips[3]) << 32);
-            ulong group4 = (ulong)port;
-            return group3 + group4;
+                ulong.Parse(ips[3]) << 32;
+            ulong portBits = (ulong)port;
+            return ipBits + portBits;
         }
         #endregion Utiles
     } //end of class WebMiraData
