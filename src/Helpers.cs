@@ -352,7 +352,7 @@ namespace Zenvitor.AirPlayer
 
     public static class WinHelper
     {
-        public const int WM_COPYDATA = 0x4A;
+        public const int WM_COPYDATA = Win32.WM_COPYDATA;
     }
 
     /// <summary>

@@ -102,7 +102,7 @@ namespace Zenvitor.AirPlayer
                         {
                             nLenth *= 2;
                             szValue = new StringBuilder(nLenth);
-                            ReadValue = Convert.ToInt32(GetPrivateProfileString(Section, Key, Value, szValue, Convert.ToInt32(szValue.Capacity), FileName));
+                            ReadValue = GetPrivateProfileString(Section, Key, Value, szValue, szValue.Capacity, FileName);
                         } while (ReadValue >= szValue.Capacity - 1);
                         return szValue.ToString();
                     }
@@ -117,7 +117,7 @@ namespace Zenvitor.AirPlayer
             {
                 try
                 {
-                    return Convert.ToInt64(WritePrivateProfileString(Section, Key, Value, FileName));
+                    return WritePrivateProfileString(Section, Key, Value, FileName);
                 }
                 catch
                 {

@@ -173,7 +173,7 @@ namespace Zenvitor.AirPlayer
             {
                 Zenvitor.Utils.Record.Rec.Options.Priority = Zenvitor.Utils.Record.enumPriority.BelowNormal;
                 Zenvitor.Utils.Record.Rec.Options.VideoBitrate = 8000;
-                Zenvitor.Utils.Record.Rec.Options.VideoFramerate = 24F; ;
+                Zenvitor.Utils.Record.Rec.Options.VideoFramerate = 24F;
             }
         }
         /// <summary>

@@ -66,7 +66,7 @@ namespace Zenvitor.AirPlayer
 			: this()
 		{
 			Reason = reason;
-			btnStartService.Enabled = (btnStartService.Visible = (Reason == FailureReason.AppleServiceNotRunning));
+			btnStartService.Enabled = btnStartService.Visible = Reason == FailureReason.AppleServiceNotRunning;
 		}
 
 		protected override void OnLoad(EventArgs e)
@@ -78,7 +78,7 @@ namespace Zenvitor.AirPlayer
 
 		private void btnOK_Click(object sender, EventArgs e)
 		{
-			base.DialogResult = DialogResult.OK;
+			DialogResult = DialogResult.OK;
 		}
 
 		private void lnkCheckSolution_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -101,30 +101,30 @@ namespace Zenvitor.AirPlayer
 
 		public static void Show(Form callerForm, FailureReason reason)
 		{
-			ServiceStartFailedForm serviceStartFailedForm = new ServiceStartFailedForm(reason);
+			ServiceStartFailedForm form = new ServiceStartFailedForm(reason);
 			try
 			{
-				serviceStartFailedForm.ShowDialog(callerForm);
+				form.ShowDialog(callerForm);
 			}
 			finally
 			{
-				((IDisposable)serviceStartFailedForm)?.Dispose();
+				form.Dispose();
 			}
 		}
 
 		private void UpdateLayout()
 		{
-			base.SuspendLayout();
+			SuspendLayout();
 			lblTitle.Size = DpiHelper.GetScaledSize(360, 48);
 			lblReason.Size = DpiHelper.GetScaledSize(360, 36);
 			lblReason.Top = lblTitle.Bottom;
 			btnStartService.UpdateWidth();
-			base.ResumeLayout();
+			ResumeLayout();
 		}
 
 		private void OnLanguageChanged()
 		{
-			base.Text = App.Name;
+			Text = App.Name;
 			lblTitle.Text = Lang.Get("FailStartAirPlaySvr");
 			lblReason.Text = GetReasonText();
 			btnStartService.Text = Lang.Get("StartService");
@@ -155,7 +155,7 @@ namespace Zenvitor.AirPlayer
 			{
 				RunAsAdministratorToStartService();
 			}
-			else if (ServiceHelper.StartService(ChromecastLib.BonjourService, out var _))
+			else if (ServiceHelper.StartService(ChromecastLib.BonjourService, out _))
 			{
 				MessageBoxForm.Show(this, Lang.Get("ServiceRunning").Replace("[#svr#]", "Bonjour"), "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 				Close();
@@ -172,7 +172,7 @@ namespace Zenvitor.AirPlayer
 			if (CheckBonjourInstallFile())
 			{
 				Process process = new Process();
-				process.StartInfo.FileName = (Environment.Is64BitOperatingSystem ? innerBonjourInstallFilex64 : innerBonjourInstallFilex86);
+				process.StartInfo.FileName = Environment.Is64BitOperatingSystem ? innerBonjourInstallFilex64 : innerBonjourInstallFilex86;
 				try
 				{
 					process.Start();
