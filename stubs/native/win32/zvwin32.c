@@ -286,18 +286,18 @@ API int WritePrivateProfileStringW(const WCHAR *app, const WCHAR *key, const WCH
     }
     else if (!entry)
         changed = 0;
-    else if (has)
+    else
     {
         for (i = start; i < end && at < 0; i++)
             if (key_is(l.line[i], k, NULL))
                 at = i;
-        if (at >= 0 && entry)
+        if (at >= 0)
         {
             free(l.line[at]);
             l.line[at] = entry;
             entry = NULL;
         }
-        else if (entry)
+        else
         {
             /* after the section's last non-blank line */
             for (at = end; at > start && l.line[at - 1][strspn(l.line[at - 1], " \t")] == 0; at--)
